@@ -19,11 +19,11 @@ namespace QUAVIVIK.Views.Pages
         {
             InitializeComponent();
 
-            label_loading.Text = Resources.AppResources.x_Loading;
+            label_loading.Text = QUAVIVIK.Resources.AppResources.x_Loading;
 
-            labelAddModule.Text = Resources.AppResources.lecture_module_labelAdd;
-            btnAdd.Text = Resources.AppResources.lecture_modules_btnAdd;
-            Title = Resources.AppResources.lecture_adjustModulesTitle;
+            labelAddModule.Text = QUAVIVIK.Resources.AppResources.lecture_module_labelAdd;
+            btnAdd.Text = QUAVIVIK.Resources.AppResources.lecture_modules_btnAdd;
+            Title = QUAVIVIK.Resources.AppResources.lecture_adjustModulesTitle;
 
 
             oModuleList.ItemTemplate = new DataTemplate(() =>
@@ -31,7 +31,7 @@ namespace QUAVIVIK.Views.Pages
                 Label LbModuleNumber = new Label { FontSize = 18, FontAttributes = FontAttributes.Bold };
                 // The localized module label is concatenated into the format, giving e.g. "Module:
                 // 4711".
-                LbModuleNumber.SetBinding(Label.TextProperty, "ModuleNumber", stringFormat: Resources.AppResources.lecture_module + ": {0}");
+                LbModuleNumber.SetBinding(Label.TextProperty, "ModuleNumber", stringFormat: QUAVIVIK.Resources.AppResources.lecture_module + ": {0}");
 
                 Label LbDisplayName = new Label { FontSize = 15 };
                 LbDisplayName.SetBinding(Label.TextProperty, "DisplayName");
@@ -70,7 +70,7 @@ namespace QUAVIVIK.Views.Pages
 
             if (m_oModules.Count == 0)
             {
-                labelNoModules.Text = Resources.AppResources.lecture_noData;
+                labelNoModules.Text = QUAVIVIK.Resources.AppResources.lecture_noData;
                 labelNoModules.IsVisible = true;
                 oModuleList.IsVisible = false;
             }
@@ -160,7 +160,7 @@ namespace QUAVIVIK.Views.Pages
 
                                 // Nothing is saved unless the user confirms; on cancel the entry
                                 // keeps its text so the user can retry.
-                                if (await DisplayAlert(Resources.AppResources.lecture_addModuleConfirmTitle, Resources.AppResources.lecture_addModuleConfirmDetail + strDisplayName, Resources.AppResources.x_ok, Resources.AppResources.x_cancel))
+                                if (await DisplayAlert(QUAVIVIK.Resources.AppResources.lecture_addModuleConfirmTitle, QUAVIVIK.Resources.AppResources.lecture_addModuleConfirmDetail + strDisplayName, QUAVIVIK.Resources.AppResources.x_ok, QUAVIVIK.Resources.AppResources.x_cancel))
                                 {
                                     CacheHandler oCashHandler = new CacheHandler();
                                     Module oModule = new Module
@@ -202,7 +202,7 @@ namespace QUAVIVIK.Views.Pages
                                 oSpinner.IsVisible = false;
                                 oSpinner.IsEnabled = false;
                                 oSpinner.IsRunning = false;
-                                await DisplayAlert(Resources.AppResources.x_error, Resources.AppResources.lectures_CouldNotFindMoldule, Resources.AppResources.x_ok);
+                                await DisplayAlert(QUAVIVIK.Resources.AppResources.x_error, QUAVIVIK.Resources.AppResources.lectures_CouldNotFindMoldule, QUAVIVIK.Resources.AppResources.x_ok);
                             });
                         }
                     }
@@ -215,7 +215,7 @@ namespace QUAVIVIK.Views.Pages
                             oSpinner.IsVisible = false;
                             oSpinner.IsEnabled = false;
                             oSpinner.IsRunning = false;
-                            await DisplayAlert(Resources.AppResources.x_error, Resources.AppResources.x_unknownerror, Resources.AppResources.x_cancel);
+                            await DisplayAlert(QUAVIVIK.Resources.AppResources.x_error, QUAVIVIK.Resources.AppResources.x_unknownerror, QUAVIVIK.Resources.AppResources.x_cancel);
                         });
                     }
                 });
@@ -239,7 +239,7 @@ namespace QUAVIVIK.Views.Pages
                         // items of m_oModules.
                         Module oItem = (Module)e.Item;
 
-                        if (await DisplayAlert(Resources.AppResources.lecture_removeModuleConfirmTitle, oItem.DisplayName, Resources.AppResources.x_ok, Resources.AppResources.x_cancel))
+                        if (await DisplayAlert(QUAVIVIK.Resources.AppResources.lecture_removeModuleConfirmTitle, oItem.DisplayName, QUAVIVIK.Resources.AppResources.x_ok, QUAVIVIK.Resources.AppResources.x_cancel))
                         {
                             // The visible list is changed before the cache; both happen only after
                             // confirmation.
@@ -252,7 +252,7 @@ namespace QUAVIVIK.Views.Pages
                             // matching the state set up by the constructor.
                             if (m_oModules.Count == 0)
                             {
-                                labelNoModules.Text = Resources.AppResources.lecture_noData;
+                                labelNoModules.Text = QUAVIVIK.Resources.AppResources.lecture_noData;
                                 labelNoModules.IsVisible = true;
                                 oModuleList.IsVisible = false;
                             }
@@ -268,7 +268,7 @@ namespace QUAVIVIK.Views.Pages
                         oSpinner.IsVisible = false;
                         oSpinner.IsEnabled = false;
                         oSpinner.IsRunning = false;
-                        await DisplayAlert(Resources.AppResources.x_error, Resources.AppResources.x_unknownerror, Resources.AppResources.x_cancel);
+                        await DisplayAlert(QUAVIVIK.Resources.AppResources.x_error, QUAVIVIK.Resources.AppResources.x_unknownerror, QUAVIVIK.Resources.AppResources.x_cancel);
                     });
                 }
             });

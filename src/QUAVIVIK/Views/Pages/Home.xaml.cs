@@ -12,15 +12,15 @@ namespace QUAVIVIK.Views.Pages
         {
             // Must run first; it creates the named controls assigned below.
             InitializeComponent();
-            this.Title = Resources.AppResources.nav_home;
+            this.Title = QUAVIVIK.Resources.AppResources.nav_home;
 
             // Embedded resource names are "assembly default namespace + folder path + file name";
             // renaming or moving the PNG silently yields an empty image.
             imageHomeWelsazoLogo.Source = ImageSource.FromResource("QUAVIVIK.Resources.WELSAZO_Logo.png");
             imageHomeAstaLogo.Source = ImageSource.FromResource("QUAVIVIK.Resources.AStA_Logo.png");
 
-            label_home_msg.Text = Resources.AppResources.home_text_welcome;
-            label_home_cooperation.Text = Resources.AppResources.home_text_cooperation;
+            label_home_msg.Text = QUAVIVIK.Resources.AppResources.home_text_welcome;
+            label_home_cooperation.Text = QUAVIVIK.Resources.AppResources.home_text_cooperation;
         }
     }
 }
