@@ -173,8 +173,8 @@ namespace CampusApi
         private static IEnumerable<object> DayPlans()
         {
             JsonObject oMenu = Data("menu.json").AsObject();
-            // The current and the next week's weekdays, in date order.
-            for (int nDay = 0; nDay < 14; nDay++)
+            // The weekdays of the current and the next two weeks, in date order.
+            for (int nDay = 0; nDay < 21; nDay++)
             {
                 DateTime oDate = Monday().AddDays(nDay);
                 string strWeekday = ((int)oDate.DayOfWeek).ToString();

@@ -107,6 +107,14 @@ namespace PhoneHost
 
             m_oTargets.Clear();
             StringBuilder oText = new StringBuilder();
+            if (Menu.IsPresented)
+            {
+                // The open menu covers the page; its entries are chosen with "menu N".
+                oText.AppendLine("== " + Menu.Master.Title + " ==");
+                foreach (QUAVIVIK.Logic.MainMenu.MainMenuMenuItem oItem in (IList)((QUAVIVIK.Views.Menu.MainMenuMaster)Menu.Master).ListView.ItemsSource)
+                    oText.AppendLine("menu " + (oItem.Id + 1) + ": " + oItem.Title);
+                return oText.ToString();
+            }
             oText.AppendLine("== " + oPage.Title + " ==");
             Walk(oPage, oText);
             if (Alert != null)
@@ -243,10 +251,7 @@ namespace PhoneHost
                 if (oWords.Length == 1)
                 {
                     Menu.IsPresented = true;
-                    StringBuilder oText = new StringBuilder("== " + Menu.Master.Title + " ==" + Environment.NewLine);
-                    for (int i = 0; i < oItems.Count; i++)
-                        oText.AppendLine("[" + (i + 1) + "] " + ((QUAVIVIK.Logic.MainMenu.MainMenuMenuItem)oItems[i]).Title);
-                    return oText.ToString();
+                    return null;
                 }
                 if (!int.TryParse(oWords[1], out int nItem) || nItem < 1 || nItem > oItems.Count)
                     return "no menu entry " + oWords[1];

@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using CampusApi;
@@ -30,6 +33,7 @@ namespace QUAVIVIK.Tests
         public static void NewInstall()
         {
             string strFolder = Path.Combine(Path.GetTempPath(), "quavivik-tests", Guid.NewGuid().ToString());
+            Directory.CreateDirectory(strFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", strFolder);
             CrossMultilingual.Current.CurrentCultureInfo = new CultureInfo("en");
         }
@@ -68,6 +72,49 @@ namespace QUAVIVIK.Tests
         public T Find<T>(string strName) where T : Element
         {
             return Screen.CurrentPage.FindByName<T>(strName);
+        }
+
+        public void Tap(string strButton)
+        {
+            Find<Button>(strButton).SendClicked();
+            Screen.Settle();
+        }
+
+        public void Type(string strEntry, string strText)
+        {
+            Find<Entry>(strEntry).Text = strText;
+        }
+
+        public void Pick(string strPicker, int nIndex)
+        {
+            Find<Picker>(strPicker).SelectedIndex = nIndex;
+            Screen.Settle();
+        }
+
+        public void Date(string strPicker, DateTime oDate)
+        {
+            Find<DatePicker>(strPicker).Date = oDate;
+            Screen.Settle();
+        }
+
+        public void TapRow(string strList, int nRow)
+        {
+            ListView oList = Find<ListView>(strList);
+            oList.NotifyRowTapped(nRow, oList.TemplatedItems[nRow]);
+            Screen.Settle();
+        }
+
+        //the rows' items of a list on the current page
+        public List<T> Rows<T>(string strList)
+        {
+            return ((IEnumerable)Find<ListView>(strList).ItemsSource).Cast<T>().ToList();
+        }
+
+        //the next such weekday after today, inside the weeks that CampusApi dates
+        public static DateTime Next(DayOfWeek eDay)
+        {
+            int nDays = ((int)eDay - (int)DateTime.Today.DayOfWeek + 7) % 7;
+            return DateTime.Today.AddDays(nDays == 0 ? 7 : nDays);
         }
 
         public void Dispose()

@@ -23,7 +23,7 @@ namespace QUAVIVIK.Logic
         //ctor
         public CacheHandler()
         {
-            m_strFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "QUAVIVIK");
+            m_strFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "QUAVIVIK");
         }
 
         /// <summary>

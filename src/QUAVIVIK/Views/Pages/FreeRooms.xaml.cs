@@ -184,9 +184,7 @@ namespace QUAVIVIK.Views.Pages
                     // Check if we have data
                     if (m_oFreeRooms.Count == 0)
                     {
-                        // The text set in the constructor is replaced here by the occupations
-                        // no-data text whenever no room is free.
-                        labelNoDataAvailable.Text = AppResources.rooms_view_occupations_noData;
+                        labelNoDataAvailable.Text = AppResources.rooms_view_free_rooms_none_available;
                         labelNoDataAvailable.IsVisible = true;
                         oFreerooms.IsVisible = false;
                         return;
