@@ -47,14 +47,15 @@ namespace PhoneHost
 
         /// <summary>
         /// Runs the work posted to the main thread until the page has stopped loading and nothing
-        /// came for a moment; oChanged gets each new screen.
+        /// came for a moment; oChanged gets each new screen. False when it was still loading after
+        /// 15 seconds.
         /// </summary>
-        public void Settle(Action<string> oChanged = null)
+        public bool Settle(Action<string> oChanged = null)
         {
             string strLast = Render();
             Stopwatch oQuiet = Stopwatch.StartNew();
             Stopwatch oTotal = Stopwatch.StartNew();
-            while (oTotal.ElapsedMilliseconds < 30000)
+            while (oTotal.ElapsedMilliseconds < 15000)
             {
                 if (m_oPlatform.RunPosted(20))
                 {
@@ -66,9 +67,10 @@ namespace PhoneHost
                 }
                 else if (oQuiet.ElapsedMilliseconds > 200 && (Alert != null || !IsLoading(CurrentPage)))
                 {
-                    return;
+                    return true;
                 }
             }
+            return false;
         }
 
         private static bool IsLoading(Element oElement)

@@ -56,7 +56,7 @@ namespace QUAVIVIK.Tests
         {
             Platform = new PhonePlatform(m_strAddress);
             Screen = new Screen(Platform, new App());
-            Screen.Settle();
+            Assert.True(Screen.Settle());
         }
 
         //carries out the student's commands, each until the page has settled
@@ -65,7 +65,7 @@ namespace QUAVIVIK.Tests
             foreach (string strCommand in oCommands)
             {
                 Assert.Null(Screen.Run(strCommand));
-                Screen.Settle();
+                Assert.True(Screen.Settle());
             }
         }
 
@@ -77,7 +77,7 @@ namespace QUAVIVIK.Tests
         public void Tap(string strButton)
         {
             Find<Button>(strButton).SendClicked();
-            Screen.Settle();
+            Assert.True(Screen.Settle());
         }
 
         public void Type(string strEntry, string strText)
@@ -88,20 +88,20 @@ namespace QUAVIVIK.Tests
         public void Pick(string strPicker, int nIndex)
         {
             Find<Picker>(strPicker).SelectedIndex = nIndex;
-            Screen.Settle();
+            Assert.True(Screen.Settle());
         }
 
         public void Date(string strPicker, DateTime oDate)
         {
             Find<DatePicker>(strPicker).Date = oDate;
-            Screen.Settle();
+            Assert.True(Screen.Settle());
         }
 
         public void TapRow(string strList, int nRow)
         {
             ListView oList = Find<ListView>(strList);
             oList.NotifyRowTapped(nRow, oList.TemplatedItems[nRow]);
-            Screen.Settle();
+            Assert.True(Screen.Settle());
         }
 
         //the rows' items of a list on the current page

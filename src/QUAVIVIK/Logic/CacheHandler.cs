@@ -67,9 +67,11 @@ namespace QUAVIVIK.Logic
 
         public void Empty(string strKey)
         {
+            string strFile = Path.Combine(m_strFolder, strKey);
             lock (m_oLock)
             {
-                File.Delete(Path.Combine(m_strFolder, strKey));
+                if (File.Exists(strFile))
+                    File.Delete(strFile);
             }
         }
 
