@@ -37,8 +37,12 @@ namespace PhoneHost
                 {
                     if (oLines.IsCompleted)
                         return;
-                    if (oPlatform.RunPosted(0) && oScreen.Render() != strShown)
-                        Console.Write(strShown = oScreen.Render());
+                    if (oPlatform.RunPosted(0))
+                    {
+                        string strNow = oScreen.Render();
+                        if (strNow != strShown)
+                            Console.Write(strShown = strNow);
+                    }
                 }
                 if (strCommand.Trim() == "quit")
                     return;

@@ -42,6 +42,9 @@ namespace PhoneHost
 
         private MasterDetailPage Menu => (MasterDetailPage)m_oApp.MainPage;
 
+        //the menu's list of entries
+        private ListView MenuList => ((QUAVIVIK.Views.Menu.MainMenuMaster)Menu.Master).ListView;
+
         //the page the student sees: the current page of the Detail's navigation
         public Page CurrentPage => ((NavigationPage)Menu.Detail).CurrentPage;
 
@@ -113,7 +116,7 @@ namespace PhoneHost
             {
                 // The open menu covers the page; its entries are chosen with "menu N".
                 oText.AppendLine("== " + Menu.Master.Title + " ==");
-                foreach (QUAVIVIK.Logic.MainMenu.MainMenuMenuItem oItem in (IList)((QUAVIVIK.Views.Menu.MainMenuMaster)Menu.Master).ListView.ItemsSource)
+                foreach (QUAVIVIK.Logic.MainMenu.MainMenuMenuItem oItem in (IList)MenuList.ItemsSource)
                     oText.AppendLine("menu " + (oItem.Id + 1) + ": " + oItem.Title);
                 return oText.ToString();
             }
@@ -249,7 +252,7 @@ namespace PhoneHost
 
             if (strVerb == "menu")
             {
-                IList oItems = (IList)((QUAVIVIK.Views.Menu.MainMenuMaster)Menu.Master).ListView.ItemsSource;
+                IList oItems = (IList)MenuList.ItemsSource;
                 if (oWords.Length == 1)
                 {
                     Menu.IsPresented = true;
@@ -257,7 +260,7 @@ namespace PhoneHost
                 }
                 if (!int.TryParse(oWords[1], out int nItem) || nItem < 1 || nItem > oItems.Count)
                     return "no menu entry " + oWords[1];
-                ((QUAVIVIK.Views.Menu.MainMenuMaster)Menu.Master).ListView.SelectedItem = oItems[nItem - 1];
+                MenuList.SelectedItem = oItems[nItem - 1];
                 return null;
             }
 
