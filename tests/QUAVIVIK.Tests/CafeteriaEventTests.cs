@@ -41,6 +41,11 @@ namespace QUAVIVIK.Tests
                 oPhone.Do("menu 5");
                 Assert.Equal(new[] { "Welcome day", "Career fair", "Summer party" }, oPhone.Rows<Event>("oEventList").Select(x => x.Title));
                 Assert.Equal("01-02-2027 09:00", oPhone.Rows<Event>("oEventList")[0].FormattedDate);
+
+                // A JSON null from the service means no events.
+                new CacheHandler().SaveToCache("event_data", "null", 1);
+                oPhone.Do("menu 5");
+                Assert.Equal(AppResources.events_noData, oPhone.Find<Label>("labelNoDataAvailable").Text);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Linq;
 using QUAVIVIK.Logic;
 using QUAVIVIK.Resources;
@@ -22,6 +23,9 @@ namespace QUAVIVIK.Tests
             {
                 oPhone.Do("menu 2");
                 Assert.Equal(AppResources.lecture_noData, oPhone.Find<Label>("labelNoDataAvailable").Text);
+                // The list view is only ever told of changes on the main thread.
+                bool bOffMainThread = false;
+                ((INotifyCollectionChanged)oPhone.Find<ListView>("oLectureList").ItemsSource).CollectionChanged += (oSender, oArgs) => bOffMainThread |= Device.IsInvokeRequired;
 
                 new CacheHandler().AddModule(new Module { ModuleNumber = "1002" });
                 new CacheHandler().AddModule(new Module { ModuleNumber = "1001" });
@@ -36,6 +40,7 @@ namespace QUAVIVIK.Tests
                 oPhone.Date("oDatePicker", Phone.Next(DayOfWeek.Saturday));
                 Assert.False(oPhone.Find<ListView>("oLectureList").IsVisible);
                 Assert.Equal(AppResources.lecture_noDataAvailableToday, oPhone.Find<Label>("labelNoDataAvailable").Text);
+                Assert.False(bOffMainThread);
             }
         }
 

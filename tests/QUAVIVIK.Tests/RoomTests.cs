@@ -72,6 +72,15 @@ namespace QUAVIVIK.Tests
                 oPhone.Tap("btnShowRoomOccupation");
                 Assert.False(oPhone.Find<ListView>("oOccupationList").IsVisible);
                 Assert.Equal(AppResources.rooms_view_occupations_noData, oPhone.Find<Label>("labelNoDataAvailable").Text);
+
+                // A room that the service no longer knows is an error, not a day without bookings.
+                new CacheHandler().SaveToCache("room_list", "[\"Z99\"]", 7);
+                oPhone.Do("menu 3");
+                oPhone.Tap("btnShowRoomOccupation");
+                Assert.Equal(AppResources.x_unknownerror, oPhone.Find<Label>("labelNoDataAvailable").Text);
+                oPhone.Do("back");
+                oPhone.Tap("btnFindFreeRooms");
+                Assert.Equal(AppResources.x_unknownerror, oPhone.Find<Label>("labelNoDataAvailable").Text);
             }
         }
     }

@@ -240,7 +240,11 @@ namespace QUAVIVIK.Views.Pages
                     oCache.Empty("contact_list");
                     oCache.Empty("contact_responsibilites");
                     oCache.Empty("contact_data");
-
+                    // The failure is told, not left behind controls with no data.
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await DisplayAlert(AppResources.x_error, AppResources.x_unknownerror, AppResources.x_ok);
+                    });
                 }
                 // This runs after success or failure, so the page never stays stuck on the
                 // spinner.

@@ -101,7 +101,8 @@ namespace QUAVIVIK.Views.Pages
                     m_oEvents.Clear();
                     // Clear runs before deserializing, so if parsing throws, the list is left
                     // empty and ProcessData shows the no-data message instead of stale events.
-                    m_oEvents = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Event>>(EventsData);
+                    // An empty body or a JSON null parses to null, which counts as no events.
+                    m_oEvents = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Event>>(EventsData) ?? new List<Event>();
                     // Events are sorted ascending by start date. OrderBy keeps the service's order
                     // for events with equal dates.
                     m_oEvents = m_oEvents.OrderBy(x => x.Start_date).ToList();

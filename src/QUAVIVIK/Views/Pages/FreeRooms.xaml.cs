@@ -64,8 +64,9 @@ namespace QUAVIVIK.Views.Pages
             // Spawn async task for download
             Task.Run(() =>
             {
+                bool bFailed = false;
                 // Any failure reading the cache or parsing the room list ends up here, so the page
-                // still finishes loading and shows the no-data note.
+                // still finishes loading and shows the error text.
                 try
                 {
                     // Controls may only be touched on the main thread, so every view change from
@@ -99,7 +100,8 @@ namespace QUAVIVIK.Views.Pages
                         foreach (string oRoom in oRoomListInner)
                         {
                             // A failed download or parse for one room only skips that room; the
-                            // remaining rooms are still checked.
+                            // remaining rooms are still checked, and if none is free the error
+                            // text is shown.
                             try
                             {
                                 // We need a room id
@@ -155,14 +157,14 @@ namespace QUAVIVIK.Views.Pages
                             }
                             catch(Exception)
                             {
-
+                                bFailed = true;
                             }
                         }
                     }
                 }
                 catch(Exception)
                 {
-
+                    bFailed = true;
                 }
 
                 // When done finish the page
@@ -184,7 +186,7 @@ namespace QUAVIVIK.Views.Pages
                     // Check if we have data
                     if (m_oFreeRooms.Count == 0)
                     {
-                        labelNoDataAvailable.Text = AppResources.rooms_view_free_rooms_none_available;
+                        labelNoDataAvailable.Text = bFailed ? AppResources.x_unknownerror : AppResources.rooms_view_free_rooms_none_available;
                         labelNoDataAvailable.IsVisible = true;
                         oFreerooms.IsVisible = false;
                         return;

@@ -16,6 +16,8 @@ namespace QUAVIVIK.Views.Pages
     public partial class Lectures : ContentPage
     {
         ObservableCollection<Lecture> m_oLectures = new ObservableCollection<Lecture>();
+        //number of the latest load, the only one that may fill the list
+        int m_nLoad = 0;
         public Lectures()
         {
             InitializeComponent();
@@ -107,9 +109,10 @@ namespace QUAVIVIK.Views.Pages
 
         /// <summary>
         /// Hides the list and the empty-data label and shows the spinner until loading finishes;
-        /// each call starts its own independent load, so rapid date changes can overlap.
+        /// rapid date changes can overlap, but only the latest load fills the list.
         /// </summary>
         private void LoadLecutureplanAync(DateTime oDay) {
+            int nLoad = ++m_nLoad;
             oSpinnerGrid.IsVisible = true;
             label_loading.IsVisible = true;
             oSpinner.IsVisible = true;
@@ -119,9 +122,12 @@ namespace QUAVIVIK.Views.Pages
             oLectureList.IsVisible = false;
 
             // Download, filter and sort run on a worker thread so the network calls never block
-            // the UI; only the final visibility changes are marshalled back to the main thread.
+            // the UI; filling the list and the visibility changes are marshalled back to the main
+            // thread.
             Task.Run(() => {
                 List<Module> oModules = new List<Module>();
+                List<Lecture> oLecturesAfterLINQ = new List<Lecture>();
+                bool bFailed = false;
                 try {
                     CacheHandler oCacheHandler = new CacheHandler();
                     oModules = oCacheHandler.GetModules();
@@ -129,8 +135,9 @@ namespace QUAVIVIK.Views.Pages
                     List<Lecture> oLectures = new List<Lecture>();
 
                     foreach (Module oModule in oModules) {
-                        // A failed download or parse for one module is swallowed so the remaining
-                        // modules still load; that module simply contributes no entries.
+                        // A failed download or parse for one module does not stop the remaining
+                        // modules; that module contributes no entries, and a day left empty shows
+                        // the error text.
                         try {
                             WebClient oWebClient = new WebClient();
                             foreach (Lecture oLecture in JsonConvert.DeserializeObject<List<Lecture>>(oWebClient.DownloadString("https://lecture-app.example/api/v1/timetable/modules/" + oModule.ModuleNumber))) {
@@ -143,26 +150,28 @@ namespace QUAVIVIK.Views.Pages
                                     oLectures.Add(oLecture);
                                 }
                             }
-                        } catch (Exception) { }
+                        } catch (Exception) { bFailed = true; }
                     }
 
                     // Sorting by start time and then by title gives a stable order when two
                     // lectures start at the same moment.
-                    List<Lecture> oLecturesAfterLINQ =
+                    oLecturesAfterLINQ =
                         (from Lecture x in oLectures
                         orderby x.Begin, x.Title
                         select x
                     ).ToList();
 
-                    // The shared collection is cleared and refilled from the worker thread, not
-                    // inside BeginInvokeOnMainThread, so the list view is notified off the main
-                    // thread.
+                } catch (Exception) { bFailed = true; }
+
+                Device.BeginInvokeOnMainThread(() => {
+                    // A load that a later one has overtaken changes nothing.
+                    if (nLoad != m_nLoad)
+                        return;
+
+                    // The list view is notified on the main thread only.
                     m_oLectures.Clear();
                     oLecturesAfterLINQ.ForEach(x => m_oLectures.Add(x));
 
-                } catch (Exception) { }
-
-                Device.BeginInvokeOnMainThread(() => {
                     oSpinnerGrid.IsVisible = false;
                     label_loading.IsVisible = false;
                     oSpinner.IsVisible = false;
@@ -173,7 +182,9 @@ namespace QUAVIVIK.Views.Pages
                         labelNoDataAvailable.IsVisible = true;
 
                         //wenn keine Module geladen wurden, dann sagt das der Betreffzeile
-                        if (oModules.Count == 0) {
+                        if (bFailed) {
+                            labelNoDataAvailable.Text = QUAVIVIK.Resources.AppResources.x_unknownerror;
+                        } else if (oModules.Count == 0) {
                             labelNoDataAvailable.Text = QUAVIVIK.Resources.AppResources.lecture_noData;
                         } else {
                             labelNoDataAvailable.Text = QUAVIVIK.Resources.AppResources.lecture_noDataAvailableToday;

@@ -100,6 +100,9 @@ namespace QUAVIVIK.Views.Pages
                 oSpinner.IsEnabled = true;
                 oSpinner.IsRunning = true;
 
+                // The number is taken as it is at the tap, so the one checked is the one stored.
+                string strModuleNumber = entryModuleNumber.Text;
+
                 // Network calls run off the UI thread, so every change to a view inside must go
                 // through Device.BeginInvokeOnMainThread.
                 Task.Run(() =>
@@ -120,9 +123,9 @@ namespace QUAVIVIK.Views.Pages
                         // The module is added only if the typed number matches an entry of the
                         // server list exactly, by ordinal string comparison, so "0123" and "123"
                         // are different modules.
-                        if (lBarCodes.Contains(entryModuleNumber.Text))
+                        if (lBarCodes.Contains(strModuleNumber))
                         {
-                            string _uri = "https://campus-app.example/api/v1/timetable/modules/" + entryModuleNumber.Text;
+                            string _uri = "https://campus-app.example/api/v1/timetable/modules/" + strModuleNumber;
                             string content = client.DownloadString(_uri);
                             Device.BeginInvokeOnMainThread(() =>
                             {
@@ -165,7 +168,7 @@ namespace QUAVIVIK.Views.Pages
                                     CacheHandler oCashHandler = new CacheHandler();
                                     Module oModule = new Module
                                     {
-                                        ModuleNumber = entryModuleNumber.Text,
+                                        ModuleNumber = strModuleNumber,
                                         DisplayName = strDisplayName
                                     };
                                     // The cache is written before the duplicate check on the list,
@@ -182,9 +185,6 @@ namespace QUAVIVIK.Views.Pages
                                     // label is hidden here rather than by recounting.
                                     labelNoModules.IsVisible = false;
                                     oModuleList.IsVisible = true;
-                                    // The entry is read again here on the UI thread, so the stored
-                                    // number is taken from the entry as it is when the user
-                                    // confirms.
                                     entryModuleNumber.Text = "";
 
                                 }

@@ -112,6 +112,7 @@ namespace QUAVIVIK.Views.Pages
             // App soll nicht gänzlich laggen => Task-Runner benutzen
             Task.Run(() =>
             {
+                bool bFailed = false;
 
                 try
                 {
@@ -137,9 +138,8 @@ namespace QUAVIVIK.Views.Pages
                         oSpinner.Color = Color.Black;
                     });
 
-                    // Cleared before parsing so that if the download fails, nothing is kept from
-                    // earlier entries; if parsing fails midway, the entries added before the
-                    // failure stay.
+                    // Cleared before parsing so that nothing is kept from earlier entries; a
+                    // failure clears it again below, so no partial list is shown.
                     m_oOccupations.Clear();
 
                     //Iteriert drüber (ohne JSON => Direkter Datentyp)
@@ -155,7 +155,11 @@ namespace QUAVIVIK.Views.Pages
                     }
 
                 }
-                catch (Exception) { }
+                catch (Exception)
+                {
+                    bFailed = true;
+                    m_oOccupations.Clear();
+                }
 
                 // UI updates must run on the main thread because this code is inside Task.Run;
                 // this block also runs after a failure, so the spinner is always hidden.
@@ -176,8 +180,8 @@ namespace QUAVIVIK.Views.Pages
                     // Überprüft, ob es Daten gibt
                     if (m_oOccupations.Count == 0)
                     {
-                        // Zeigt Fehlermeldung
-                        labelNoDataAvailable.Text = AppResources.rooms_view_occupations_noData;
+                        // Zeigt Fehlermeldung: after a failure the error text, else the no-data text
+                        labelNoDataAvailable.Text = bFailed ? AppResources.x_unknownerror : AppResources.rooms_view_occupations_noData;
                         // Empty result: shows the message instead of the list, overriding the
                         // visibility set just above.
                         labelNoDataAvailable.IsVisible = true;

@@ -141,6 +141,11 @@ namespace QUAVIVIK.Views.Pages
                     // Any failure clears the cache entry, so the next load downloads again instead
                     // of reusing bad text.
                     oHandler.Empty("room_list");
+                    // The failure is told, not left behind controls with no data.
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await DisplayAlert(AppResources.x_error, AppResources.x_unknownerror, AppResources.x_ok);
+                    });
                 }
 
                 // Runs after both success and failure, so the form always reappears.
