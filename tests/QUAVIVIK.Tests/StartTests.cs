@@ -75,9 +75,9 @@ namespace QUAVIVIK.Tests
                 Assert.Equal("Einstellungen", oPhone.Screen.CurrentPage.Title);
                 Assert.Equal("Sprache:", oPhone.Find<Label>("label_settings_lang").Text);
                 Assert.Equal("Vorlesungen", MenuTitles(oPhone)[1]);
-                Assert.Equal("Räume", oPhone.Find<Picker>("PicketStarPage").Items[2]);
+                Assert.Equal("Räume", oPhone.Find<Picker>("PickerStartPage").Items[2]);
 
-                oPhone.Pick("PicketStarPage", 5);
+                oPhone.Pick("PickerStartPage", 5);
                 oPhone.Start();
 
                 Assert.IsType<ContactPersons>(oPhone.Screen.CurrentPage);

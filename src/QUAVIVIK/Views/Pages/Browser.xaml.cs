@@ -40,7 +40,7 @@ namespace QUAVIVIK.Views.Pages
             webView.GoForward();
         }
 
-        void DefauBrowserOpen(object sender, EventArgs args)
+        void DefaultBrowserOpen(object sender, EventArgs args)
         {
             // new Uri throws if the address is not absolute.
             Device.OpenUri(new Uri(_webseite));

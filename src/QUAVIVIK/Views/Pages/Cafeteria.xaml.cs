@@ -29,11 +29,11 @@ namespace QUAVIVIK.Views.Pages
 
             oCafeteriaList.ItemTemplate = new DataTemplate(() =>
             {
-                Label classNameCell = new Label { FontSize = 16, FontAttributes = FontAttributes.Bold };
-                classNameCell.SetBinding(Label.TextProperty, "Name");
+                Label dishNameCell = new Label { FontSize = 16, FontAttributes = FontAttributes.Bold };
+                dishNameCell.SetBinding(Label.TextProperty, "Name");
 
-                Label classTimeCell = new Label { FontSize = 16 };
-                classTimeCell.SetBinding(Label.TextProperty, new Binding("FormattedPrice", BindingMode.OneWay, stringFormat: "{0}"));
+                Label dishPriceCell = new Label { FontSize = 16 };
+                dishPriceCell.SetBinding(Label.TextProperty, new Binding("FormattedPrice", BindingMode.OneWay, stringFormat: "{0}"));
 
                 return new ViewCell
                 {
@@ -50,8 +50,8 @@ namespace QUAVIVIK.Views.Pages
                              Spacing = 0,
                              Children =
                              {
-                                 classNameCell,
-                                 classTimeCell
+                                 dishNameCell,
+                                 dishPriceCell
                              }
                          }
                     }

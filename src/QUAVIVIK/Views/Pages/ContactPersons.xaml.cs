@@ -138,7 +138,7 @@ namespace QUAVIVIK.Views.Pages
             btnFindPerson.IsVisible = false;
             oSeperator.IsVisible = false;
             label_addional_responsibilites.IsVisible = false;
-            oShowRoom.IsVisible = false;
+            oResponsibilityGrid.IsVisible = false;
             oSeperatorTwo.IsVisible = false;
             label_by_category.IsVisible = false;
             btnListTechnic.IsVisible = false;
@@ -261,7 +261,7 @@ namespace QUAVIVIK.Views.Pages
                     btnFindPerson.IsVisible = true;
                     oSeperator.IsVisible = true;
                     label_addional_responsibilites.IsVisible = true;
-                    oShowRoom.IsVisible = true;
+                    oResponsibilityGrid.IsVisible = true;
                     oSeperatorTwo.IsVisible = true;
                     label_by_category.IsVisible = true;
                     btnListTechnic.IsVisible = true;

@@ -35,7 +35,7 @@ namespace QUAVIVIK.Views.Pages
                 //event-handler so sobald wieder zur Lehrveranstaltungsseite gewechselt wird, soll das neu geladen werden
                 oModuleManager.Disappearing += (sender2, e2) =>
                 {
-                    LoadLecutureplanAync(oDatePicker.Date);
+                    LoadLectureplanAsync(oDatePicker.Date);
                 };
 
                 await Navigation.PushAsync(oModuleManager);
@@ -100,18 +100,18 @@ namespace QUAVIVIK.Views.Pages
 
             oLectureList.ItemsSource = m_oLectures;
 
-            LoadLecutureplanAync(System.DateTime.Today);
+            LoadLectureplanAsync(System.DateTime.Today);
         }
 
         private void DatePicker_DateSelected(object sender, DateChangedEventArgs e) {
-            LoadLecutureplanAync(e.NewDate);
+            LoadLectureplanAsync(e.NewDate);
         }
 
         /// <summary>
         /// Hides the list and the empty-data label and shows the spinner until loading finishes;
         /// rapid date changes can overlap, but only the latest load fills the list.
         /// </summary>
-        private void LoadLecutureplanAync(DateTime oDay) {
+        private void LoadLectureplanAsync(DateTime oDay) {
             int nLoad = ++m_nLoad;
             oSpinnerGrid.IsVisible = true;
             label_loading.IsVisible = true;

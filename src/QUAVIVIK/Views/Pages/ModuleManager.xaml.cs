@@ -114,16 +114,16 @@ namespace QUAVIVIK.Views.Pages
                             oSpinner.Color = Color.Blue;
                         });
 
-                        List<string> lBarCodes = new List<string>();
+                        List<string> lModuleNumbers = new List<string>();
                         WebClient client = new WebClient();
 
-                        string strBarCodes = client.DownloadString("https://campus-app.example/api/v1/timetable/modules/list");
-                        lBarCodes = JsonConvert.DeserializeObject<List<string>>(strBarCodes);
+                        string strModuleNumbers = client.DownloadString("https://campus-app.example/api/v1/timetable/modules/list");
+                        lModuleNumbers = JsonConvert.DeserializeObject<List<string>>(strModuleNumbers);
 
                         // The module is added only if the typed number matches an entry of the
                         // server list exactly, by ordinal string comparison, so "0123" and "123"
                         // are different modules.
-                        if (lBarCodes.Contains(strModuleNumber))
+                        if (lModuleNumbers.Contains(strModuleNumber))
                         {
                             string _uri = "https://campus-app.example/api/v1/timetable/modules/" + strModuleNumber;
                             string content = client.DownloadString(_uri);
@@ -135,12 +135,12 @@ namespace QUAVIVIK.Views.Pages
 
                             // Collects each lecture title once, keeping first-seen order; several
                             // lectures of one module can share a title.
-                            List<string> lProfs = new List<string>();
+                            List<string> lTitles = new List<string>();
                             foreach (var item in oKnownLectures)
                             {
-                                if (!lProfs.Contains(item.Title))
+                                if (!lTitles.Contains(item.Title))
                                 {
-                                    lProfs.Add(item.Title);
+                                    lTitles.Add(item.Title);
                                 }
                             }
 
@@ -148,7 +148,7 @@ namespace QUAVIVIK.Views.Pages
                             // "B" become "A\nB\n". This text is both the confirmation detail and
                             // the stored DisplayName.
                             string strDisplayName = "";
-                            foreach (var item in lProfs)
+                            foreach (var item in lTitles)
                             {
                                 strDisplayName += item + Environment.NewLine;
                             }

@@ -102,7 +102,7 @@ namespace QUAVIVIK.Views.Pages
                  
                  // Setting ItemsSource again makes the picker show the freshly translated display
                  // names.
-                 PicketStarPage.ItemsSource = StartupPages;
+                 PickerStartPage.ItemsSource = StartupPages;
              };
 
              //Startup Page
@@ -123,7 +123,7 @@ namespace QUAVIVIK.Views.Pages
                  {
                      if (item.SystemName == cachedResult)
                      {
-                         PicketStarPage.SelectedIndex = position;
+                         PickerStartPage.SelectedIndex = position;
                      }
                      position++;
                  }
@@ -132,17 +132,17 @@ namespace QUAVIVIK.Views.Pages
              {
                  // With nothing cached, entry 0 ("home") is selected before the handler is
                  // attached, so nothing gets saved.
-                 PicketStarPage.SelectedIndex = 0;
+                 PickerStartPage.SelectedIndex = 0;
              }
 
              //Selection Handler for Startpage
-             PicketStarPage.SelectedIndexChanged += (sender, e) =>
+             PickerStartPage.SelectedIndexChanged += (sender, e) =>
              {
                  // Clearing the list in RepopulateList can raise this event with index -1 or an
                  // empty list; this check keeps the indexer from failing then.
-                 if (StartupPages.Count > 0 && PicketStarPage.SelectedIndex >= 0)
+                 if (StartupPages.Count > 0 && PickerStartPage.SelectedIndex >= 0)
                  {
-                     var selectedPage = StartupPages[PicketStarPage.SelectedIndex];
+                     var selectedPage = StartupPages[PickerStartPage.SelectedIndex];
                      CacheHandler oHandler = new CacheHandler();
                      oHandler.SaveToCache("cfg_startup_page", selectedPage.SystemName, 10000);
                  }
@@ -152,7 +152,7 @@ namespace QUAVIVIK.Views.Pages
         public void RepopulateList()
         {
             // The index is read before Clear, because Clear can reset it to -1.
-            int beforeIndex = PicketStarPage.SelectedIndex;
+            int beforeIndex = PickerStartPage.SelectedIndex;
 
 
             // Entries are removed and added again instead of being replaced, so the collection
@@ -172,7 +172,7 @@ namespace QUAVIVIK.Views.Pages
 
             // Both languages use the same list order, so the same index still picks the same
             // SystemName, for example 2 is "rooms".
-            PicketStarPage.SelectedIndex = beforeIndex;
+            PickerStartPage.SelectedIndex = beforeIndex;
         }
     }
 }
