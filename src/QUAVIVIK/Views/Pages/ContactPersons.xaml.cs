@@ -64,8 +64,7 @@ namespace QUAVIVIK.Views.Pages
         /// </summary>
         private void FindByFaculty(string strFaculty)
         {
-            var oTemp = new List<ContactPerson>();
-            oTemp = m_oContactPersonData.Where(x => x.Faculty.ToLower().Contains(strFaculty.ToLower())).ToList();
+            var oTemp = m_oContactPersonData.Where(x => x.Faculty.ToLower().Contains(strFaculty.ToLower())).ToList();
             // An empty result shows an alert instead of opening an empty list page. DisplayAlert
             // is not awaited, so the method returns at once.
             if (oTemp.Count == 0)
@@ -87,10 +86,9 @@ namespace QUAVIVIK.Views.Pages
                 return;
             }
 
-            var oTemp = new List<ContactPerson>();
             // Exact, case-sensitive match of the picker text against each person's responsibility
             // entries.
-            oTemp = m_oContactPersonData.Where(x => x.AdditionalResponsibilites.Contains(oSelectResponsibility.SelectedItem.ToString())).ToList();
+            var oTemp = m_oContactPersonData.Where(x => x.AdditionalResponsibilites.Contains(oSelectResponsibility.SelectedItem.ToString())).ToList();
             if (oTemp.Count == 0)
             {
 
@@ -108,9 +106,8 @@ namespace QUAVIVIK.Views.Pages
             // be non-null for ToLower to succeed.
             if (!string.IsNullOrEmpty(oSearchEdit.Text))
             {
-                var oTemp = new List<ContactPerson>();
                 string strSearch = oSearchEdit.Text.ToLower();
-                oTemp = m_oContactPersonData.Where(x => x.Name.ToLower().Contains(strSearch) || 
+                var oTemp = m_oContactPersonData.Where(x => x.Name.ToLower().Contains(strSearch) || 
                                                    x.Key.ToLower().Contains(strSearch) ||
                                                    x.Email.ToLower().Contains(strSearch)).ToList();
                 if (oTemp.Count == 0)
@@ -232,10 +229,8 @@ namespace QUAVIVIK.Views.Pages
                     });
 
                 }
-                catch (Exception oExcpetion)
+                catch (Exception)
                 {
-                    string sTest = oExcpetion.Message;
-
                     var oCache = new CacheHandler();
                     oCache.Empty("contact_list");
                     oCache.Empty("contact_responsibilites");

@@ -107,9 +107,8 @@ namespace QUAVIVIK.Views.Pages
                     // for events with equal dates.
                     m_oEvents = m_oEvents.OrderBy(x => x.Start_date).ToList();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var exceptionMessage = ex.Message;
                     var oCacheHandler = new CacheHandler();
                     // Drop the cached copy after any failure so the next load downloads again
                     // instead of rereading data that could not be parsed.

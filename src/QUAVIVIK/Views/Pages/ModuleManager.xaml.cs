@@ -114,11 +114,10 @@ namespace QUAVIVIK.Views.Pages
                             oSpinner.Color = Color.Blue;
                         });
 
-                        List<string> lModuleNumbers = new List<string>();
                         WebClient client = new WebClient();
 
                         string strModuleNumbers = client.DownloadString("https://campus-app.example/api/v1/timetable/modules/list");
-                        lModuleNumbers = JsonConvert.DeserializeObject<List<string>>(strModuleNumbers);
+                        List<string> lModuleNumbers = JsonConvert.DeserializeObject<List<string>>(strModuleNumbers);
 
                         // The module is added only if the typed number matches an entry of the
                         // server list exactly, by ordinal string comparison, so "0123" and "123"

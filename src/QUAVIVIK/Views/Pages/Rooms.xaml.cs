@@ -133,10 +133,8 @@ namespace QUAVIVIK.Views.Pages
                         oSelectRoom.SelectedIndex = 0;
                     });
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string eMessage = e.Message;
-
                     CacheHandler oHandler = new CacheHandler();
                     // Any failure clears the cache entry, so the next load downloads again instead
                     // of reusing bad text.
